@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Resources;
 
 namespace DotNetScripting
@@ -157,7 +158,9 @@ namespace DotNetScripting
 		{
 			try
 			{
-				ResourceReader resBinReader=new ResourceReader(resourcesFileName);
+				// The reader works on the file's bytes in memory, so the writer can open (and so
+				// empty) the file while the old entries are still read.
+				ResourceReader resBinReader=new ResourceReader(new MemoryStream(File.ReadAllBytes(resourcesFileName)));
 				ResourceWriter resBinWriter=new ResourceWriter(resourcesFileName);
 				resBinReader.GetEnumerator();
 				foreach (DictionaryEntry item in resBinReader)
@@ -189,7 +192,9 @@ namespace DotNetScripting
 		{
 			try
 			{
-				ResourceReader resBinReader=new ResourceReader(resourcesFileName);
+				// The reader works on the file's bytes in memory, so the writer can open (and so
+				// empty) the file while the old entries are still read.
+				ResourceReader resBinReader=new ResourceReader(new MemoryStream(File.ReadAllBytes(resourcesFileName)));
 				ResourceWriter resBinWriter=new ResourceWriter(resourcesFileName);
 				resBinReader.GetEnumerator();
 				foreach (DictionaryEntry item in resBinReader)

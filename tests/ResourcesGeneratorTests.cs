@@ -66,5 +66,23 @@ namespace DotNetScripting.Tests
 			Assert.Equal("1", entries["one"]);
 			Assert.Equal("3", entries["three"]);
 		}
+
+		[Fact]
+		public void AddBinResResourceKeepsOldEntriesAndLogsNameInFile()
+		{
+			ResourcesGenerator.GenerateBinResFromResX(resX, resources);
+			ResourcesGenerator.AddBinResResource(resources, "one", "1");
+			ResourcesGenerator.AddBinResResource(resources, new Hashtable { { "two", "2" }, { "three", "3" } });
+			Assert.Equal(0, DotNetScriptEngine.ErrMsg.Length);
+
+			Hashtable entries = Entries(new ResourceReader(resources));
+			Assert.Equal(5, entries.Count);
+			Assert.Equal("hello", entries["greeting"]);
+			Assert.Equal("1", entries["one"]);
+			Assert.Equal("3", entries["three"]);
+
+			ResourcesGenerator.AddBinResResource(resources, "one", "again");
+			Assert.Contains("Key: one", DotNetScriptEngine.ErrMsg.ToString());
+		}
 	}
 }
