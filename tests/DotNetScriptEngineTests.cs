@@ -181,6 +181,13 @@ public class Calculator
 		}
 
 		[Fact]
+		public void VisualBasicSharedFunctionRuns()
+		{
+			string script = "Public Class Calc\n\tPublic Shared Function Twice(ByVal x As Integer) As Integer\n\t\tReturn 2 * x\n\tEnd Function\nEnd Class\n";
+			Assert.Equal(42, engine.ExecStaticMethod(script, null, LanguageType.VisualBasic, "Calc", "Twice", new object[] { 21 }));
+		}
+
+		[Fact]
 		public void LanguagesWithoutCompilerFailAndAreLogged()
 		{
 			foreach (LanguageType language in new LanguageType[] { LanguageType.JScript, LanguageType.VJSharp, LanguageType.VisualC })
