@@ -42,8 +42,9 @@ namespace DotNetScripting.Tests
 			ResourcesGenerator.GenerateBinResFromResX(resX, resources);
 			ResourcesGenerator.GenerateResXFromBinRes(resources, back);
 
-			Assert.Equal(Entries(new ResXResourceReader(resX)), Entries(new ResXResourceReader(back)));
-			Assert.Equal(2, Entries(new ResXResourceReader(back)).Count);
+			Hashtable entries = Entries(new ResXResourceReader(back));
+			Assert.Equal(2, entries.Count);
+			Assert.Equal(Entries(new ResXResourceReader(resX)), entries);
 			Assert.Equal(0, DotNetScriptEngine.ErrMsg.Length);
 		}
 
