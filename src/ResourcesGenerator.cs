@@ -90,7 +90,10 @@ namespace DotNetScripting
 			try
 			{
 				ResXResourceReader resXReader=new ResXResourceReader(resXFileName);
-				ResXResourceWriter resXWriter=new ResXResourceWriter(resXFileName);
+				// The new contents are written to memory and put in the file only once they are
+				// complete, so a failure on the way leaves the file as it was.
+				MemoryStream resXStream=new MemoryStream();
+				ResXResourceWriter resXWriter=new ResXResourceWriter(resXStream);
 				resXReader.GetEnumerator();
 				foreach (DictionaryEntry item in resXReader)
 				{
@@ -104,6 +107,7 @@ namespace DotNetScripting
 				resXWriter.AddResource(name,value); // Add only here.
 				resXWriter.Generate();
 				resXWriter.Close();
+				File.WriteAllBytes(resXFileName,resXStream.ToArray());
 			}
 			catch (Exception x)
 			{
@@ -124,7 +128,10 @@ namespace DotNetScripting
 			try
 			{
 				ResXResourceReader resXReader=new ResXResourceReader(resXFileName);
-				ResXResourceWriter resXWriter=new ResXResourceWriter(resXFileName);
+				// The new contents are written to memory and put in the file only once they are
+				// complete, so a failure on the way leaves the file as it was.
+				MemoryStream resXStream=new MemoryStream();
+				ResXResourceWriter resXWriter=new ResXResourceWriter(resXStream);
 				resXReader.GetEnumerator();
 				foreach (DictionaryEntry item in resXReader)
 				{
@@ -140,6 +147,7 @@ namespace DotNetScripting
 				}
 				resXWriter.Generate();
 				resXWriter.Close();
+				File.WriteAllBytes(resXFileName,resXStream.ToArray());
 			}
 			catch (Exception x)
 			{
@@ -158,10 +166,11 @@ namespace DotNetScripting
 		{
 			try
 			{
-				// The reader works on the file's bytes in memory, so the writer can open (and so
-				// empty) the file while the old entries are still read.
+				// The reader and the writer work in memory, and the file is written only once the new
+				// contents are complete, so a failure on the way leaves the file as it was.
 				ResourceReader resBinReader=new ResourceReader(new MemoryStream(File.ReadAllBytes(resourcesFileName)));
-				ResourceWriter resBinWriter=new ResourceWriter(resourcesFileName);
+				MemoryStream resBinStream=new MemoryStream();
+				ResourceWriter resBinWriter=new ResourceWriter(resBinStream);
 				resBinReader.GetEnumerator();
 				foreach (DictionaryEntry item in resBinReader)
 				{
@@ -174,6 +183,7 @@ namespace DotNetScripting
 				resBinWriter.AddResource(name,value); // Add only here.
 				resBinWriter.Generate();
 				resBinWriter.Close();
+				File.WriteAllBytes(resourcesFileName,resBinStream.ToArray());
 			}
 			catch (Exception x)
 			{
@@ -192,10 +202,11 @@ namespace DotNetScripting
 		{
 			try
 			{
-				// The reader works on the file's bytes in memory, so the writer can open (and so
-				// empty) the file while the old entries are still read.
+				// The reader and the writer work in memory, and the file is written only once the new
+				// contents are complete, so a failure on the way leaves the file as it was.
 				ResourceReader resBinReader=new ResourceReader(new MemoryStream(File.ReadAllBytes(resourcesFileName)));
-				ResourceWriter resBinWriter=new ResourceWriter(resourcesFileName);
+				MemoryStream resBinStream=new MemoryStream();
+				ResourceWriter resBinWriter=new ResourceWriter(resBinStream);
 				resBinReader.GetEnumerator();
 				foreach (DictionaryEntry item in resBinReader)
 				{
@@ -211,6 +222,7 @@ namespace DotNetScripting
 				}
 				resBinWriter.Generate();
 				resBinWriter.Close();
+				File.WriteAllBytes(resourcesFileName,resBinStream.ToArray());
 			}
 			catch (Exception x)
 			{

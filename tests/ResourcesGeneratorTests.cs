@@ -66,6 +66,12 @@ namespace DotNetScripting.Tests
 			Assert.Equal("hello", entries["greeting"]);
 			Assert.Equal("1", entries["one"]);
 			Assert.Equal("3", entries["three"]);
+
+			// a value that cannot be written is logged and leaves the file as it was
+			ResourcesGenerator.AddResXResource(resX, "object", new System.Threading.ManualResetEvent(false));
+			ResourcesGenerator.AddResXResource(resX, new Hashtable { { "object", new System.Threading.ManualResetEvent(false) } });
+			Assert.Contains("ManualResetEvent", DotNetScriptEngine.ErrMsg.ToString());
+			Assert.Equal(entries, Entries(new ResXResourceReader(resX)));
 		}
 
 		[Fact]
@@ -83,7 +89,10 @@ namespace DotNetScripting.Tests
 			Assert.Equal("3", entries["three"]);
 
 			ResourcesGenerator.AddBinResResource(resources, "one", "again");
+			ResourcesGenerator.AddBinResResource(resources, new Hashtable { { "two", "again" } });
 			Assert.Contains("Key: one", DotNetScriptEngine.ErrMsg.ToString());
+			Assert.Contains("Key: two", DotNetScriptEngine.ErrMsg.ToString());
+			Assert.Equal(entries, Entries(new ResourceReader(resources)));
 		}
 	}
 }
