@@ -784,9 +784,9 @@ namespace DotNetScripting
 			// earlier call makes this return null without trying.
 			string dnml = dnmlCode(scriptCode, assemblies, languageType);
 			
-			bool flag = Compile(dnml);
+			bool compiled = Compile(dnml);
 
-			if (flag)
+			if (compiled)
 			{
 				try
 				{
@@ -914,13 +914,13 @@ namespace DotNetScripting
 		{
 			string dnml = dnmlCode(scriptCode, assemblies, languageType);
 			
-			bool flag = Compile(dnml);
+			bool compiled = Compile(dnml);
 
-			// Assigned after compiling but before the flag test, so the out value is null whenever
-			// compiling fails.
+			// Assigned after compiling but before the result is tested, so the out value is null
+			// whenever compiling fails.
 			objectInstance = null;
 			
-			if (flag)
+			if (compiled)
 			{
 				try
 				{
@@ -1051,9 +1051,9 @@ namespace DotNetScripting
 			string dnml = dnmlCode(scriptCode, assemblies, languageType);
 			
 			// Compiles a new assembly, which replaces the one held from any earlier call.
-			bool flag = Compile(dnml);
+			bool compiled = Compile(dnml);
 
-			if (flag)
+			if (compiled)
 			{
 				try
 				{
@@ -1160,9 +1160,9 @@ namespace DotNetScripting
 		{
 			string dnml = dnmlCode(scriptCode, assemblies, languageType);
 			
-			bool flag = Compile(dnml);
+			bool compiled = Compile(dnml);
 
-			if (flag)
+			if (compiled)
 			{
 				try
 				{
@@ -1389,9 +1389,9 @@ namespace DotNetScripting
         {
             string dnml = dnmlCode(scriptCode, assemblies, languageType);
 
-            bool flag = Compile(dnml);
+            bool compiled = Compile(dnml);
 
-            if (flag)
+            if (compiled)
             {
                 try
                 {
@@ -1581,9 +1581,9 @@ namespace DotNetScripting
         {
             string dnml = dnmlCode(scriptCode, assemblies, languageType);
 
-            bool flag = Compile(dnml);
+            bool compiled = Compile(dnml);
 
-            if (flag)
+            if (compiled)
             {
                 try
                 {
@@ -1719,9 +1719,9 @@ namespace DotNetScripting
         {
             string dnml = dnmlCode(scriptCode, assemblies, languageType);
 
-            bool flag = Compile(dnml);
+            bool compiled = Compile(dnml);
 
-            if (flag)
+            if (compiled)
             {
                 try
                 {
