@@ -74,7 +74,7 @@ namespace DotNetScripting
 		public bool Compile(string dnmlCode, string assemblyName)
 		{
 			// the code generator object generator
-			AssemblyGenerator cs = null;
+			AssemblyGenerator generator = null;
 
 			try
 			{
@@ -83,11 +83,11 @@ namespace DotNetScripting
 				{
 					try
 					{
-						cs = new AssemblyGenerator(dnmlCode, assemblyName);
+						generator = new AssemblyGenerator(dnmlCode, assemblyName);
 						
-						if (cs != null || ErrMsg.Length == 0 )
+						if (generator != null || ErrMsg.Length == 0 )
 						{
-							Assembly assembly = cs.CreateAssembly();
+							Assembly assembly = generator.CreateAssembly();
 
 							if (assembly == null)
 							{
