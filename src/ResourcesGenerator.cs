@@ -58,17 +58,17 @@ namespace DotNetScripting
 			try
 			{
 				// Create a ResXResourceWriter to write resX resources.
-				ResourceReader resX = new ResourceReader(resourcesFileName);
+				ResourceReader resBinReader = new ResourceReader(resourcesFileName);
 				ResXResourceWriter writer=new ResXResourceWriter(resXFileName);
-				resX.GetEnumerator();
-				foreach (DictionaryEntry item in resX)
+				resBinReader.GetEnumerator();
+				foreach (DictionaryEntry item in resBinReader)
 				{
 					// Values read from the binary file are written unchanged under their string
 					// key.
 					writer.AddResource(item.Key.ToString(),item.Value);
 				}
 				// Close open files.
-				resX.Close();
+				resBinReader.Close();
 				writer.Generate();
 				writer.Close();
 			}
